@@ -22,7 +22,7 @@ namespace GALTARIA
 				// The buffer is pinned so the native call can write into it in place. The handle
 				// is released as soon as the call returns.
 				GCHandle gchandle = GCHandle.Alloc(dataBlock,GCHandleType.Pinned);
-				int rv = iacfGetIFSDirListHostTransferDataBlock(id,out blockSize,out blockNumber,gchandle.AddrOfPinnedObject());
+				int rv = fenmefenGetIFSDirListHostTransferDataBlock(id,out blockSize,out blockNumber,gchandle.AddrOfPinnedObject());
 				gchandle.Free();
 				return rv;
 			}
@@ -32,7 +32,7 @@ namespace GALTARIA
 				uint blockNumber,byte[]dataBlock)
 			{
 				GCHandle gchandle = GCHandle.Alloc(dataBlock,GCHandleType.Pinned);
-				int rv = iacfSetIFSDirListHostTransferDataBlock(id,blockSize,blockNumber,gchandle.AddrOfPinnedObject());
+				int rv = fenmefenSetIFSDirListHostTransferDataBlock(id,blockSize,blockNumber,gchandle.AddrOfPinnedObject());
 				gchandle.Free();
 				return rv;
 			}
@@ -40,13 +40,13 @@ namespace GALTARIA
 			internal int GetIFSDirListHostTransferEpilog(out uint totalBytesTransfered, 
 				out uint totalBlocksTransfered)
 			{
-				return iacfGetIFSDirListHostTransferEpilog(id,out totalBytesTransfered,out totalBlocksTransfered);
+				return fenmefenGetIFSDirListHostTransferEpilog(id,out totalBytesTransfered,out totalBlocksTransfered);
 			}
 			
 			internal int SetIFSDirListHostTransferEpilog(uint totalBytesTransfered, 
 				uint totalBlocksTransfered)
 			{
-				return iacfSetIFSDirListHostTransferEpilog(id,totalBytesTransfered,totalBlocksTransfered);
+				return fenmefenSetIFSDirListHostTransferEpilog(id,totalBytesTransfered,totalBlocksTransfered);
 			}
 
 			public enum DriveType : int {
@@ -82,16 +82,16 @@ namespace GALTARIA
 				ActiveDirectory = dir;
 
 				//First get a new transfer object set up.
-				SDKBase.checkError(this.SetIFSDirListHostTransferProlog(iacfIFSBlockSize,0,dir));
+				SDKBase.checkError(this.SetIFSDirListHostTransferProlog(fenmefenIFSBlockSize,0,dir));
 				//Now...read back the info we need out of the transfer...
 				SDKBase.checkError(this.GetIFSDirListHostTransferProlog(out blockSize,out blocks,out dir));
 				//Allocate buffer for each chunk
 				EntryBuffer = new byte[blocks*blockSize];
-				// Blocks are requested with size iacfIFSBlockSize into this 128-byte buffer, so
+				// Blocks are requested with size fenmefenIFSBlockSize into this 128-byte buffer, so
 				// the block size must not exceed 128.
 				transferBuf = new byte[128];
 				for(blocks1 = 0;blocks1 < blocks;blocks1++){
-					xferSize = iacfIFSBlockSize;
+					xferSize = fenmefenIFSBlockSize;
 					try{
 						// Up to three attempts. The block is read back only after the request for
 						// it has succeeded.
@@ -152,7 +152,7 @@ namespace GALTARIA
 
 				cameraFile = cameraFile.Replace("/","\\");
 				SDKBase.checkError(this.SetIFSFileHostTransferProlog(0,
-					iacfIFSBlockSize,
+					fenmefenIFSBlockSize,
 					0, 
 					1, 
 					cameraFile));
@@ -163,10 +163,10 @@ namespace GALTARIA
 					out rv,
 					out tempName));
 
-				// The block size the camera proposes is capped at iacfIFSBlockSize so a block
+				// The block size the camera proposes is capped at fenmefenIFSBlockSize so a block
 				// always fits rBlock.
-				if(total > iacfIFSBlockSize) 
-					total = iacfIFSBlockSize;
+				if(total > fenmefenIFSBlockSize) 
+					total = fenmefenIFSBlockSize;
 
 				for(iter = 0;iter < blockTotal; iter++)
 				{
@@ -188,7 +188,7 @@ namespace GALTARIA
 							if(rv == 0)
 								break;
 							if(x==3)
-								System.Threading.Thread.Sleep(500);
+								global::System.Threading.Thread.Sleep(500);
 						}
 						SDKBase.checkError(rv);
 
@@ -241,12 +241,12 @@ namespace GALTARIA
 
 				cameraFile = cameraFile.Replace("/","\\");
 
-				blocks = size/iacfIFSBlockSize;
-				if((size%iacfIFSBlockSize)!=0)
+				blocks = size/fenmefenIFSBlockSize;
+				if((size%fenmefenIFSBlockSize)!=0)
 					blocks++;
 
 				try {
-					SDKBase.checkError(this.SetIFSFileHostTransferProlog(size,iacfIFSBlockSize,blocks,0,cameraFile));
+					SDKBase.checkError(this.SetIFSFileHostTransferProlog(size,fenmefenIFSBlockSize,blocks,0,cameraFile));
 				} catch {
 					// If the prolog fails, the caller's stream is closed here before the exception
 					// is rethrown.
@@ -257,8 +257,8 @@ namespace GALTARIA
 				for(blocks1 = 0;blocks1 < blocks;blocks1++)
 				{
 					// The last block carries only the remainder. copylen is never more than
-					// iacfIFSBlockSize.
-					copylen = (ushort)Math.Min( iacfIFSBlockSize,size-blocks1*iacfIFSBlockSize);
+					// fenmefenIFSBlockSize.
+					copylen = (ushort)Math.Min( fenmefenIFSBlockSize,size-blocks1*fenmefenIFSBlockSize);
 					try {
 						fsSrc.Read(sBlock,0,copylen);
 						for(int x = 0; x < 3; x++) {
@@ -522,7 +522,7 @@ namespace GALTARIA
 				private bool cache;
 
 				private void Read(){
-					SDKBase.checkError(iacfGetIFSDirectoryInfo(id,out numFiles,out numBytes,
+					SDKBase.checkError(fenmefenGetIFSDirectoryInfo(id,out numFiles,out numBytes,
 						out modTime,out accessTime));
 				}
 
@@ -599,7 +599,7 @@ namespace GALTARIA
 				private bool cache;
 
 				private void Read(){
-					SDKBase.checkError(iacfGetIFSFileInfo(id,out size,out modTime,out accessTime));
+					SDKBase.checkError(fenmefenGetIFSFileInfo(id,out size,out modTime,out accessTime));
 				}
 
 				private void Write(){}
@@ -675,7 +675,7 @@ namespace GALTARIA
 					gch = GCHandle.Alloc(tempName,GCHandleType.Pinned);
 
 					try {
-						SDKBase.checkError(iacfGetIFSDriveInfo(id,gch.AddrOfPinnedObject(), out volType,
+						SDKBase.checkError(fenmefenGetIFSDriveInfo(id,gch.AddrOfPinnedObject(), out volType,
 							out sectorSize,out numSectors,out availableSectors,out numUsedSectors,
 							out recycleSectors,out flashType,out wearCount));
 
@@ -817,7 +817,7 @@ namespace GALTARIA
 
 			public void UpdatePowerBrdSoftware(){
 
-				SDKBase.checkError(ApacheSDK.FileSystem.iacfIfsCmdUpdatePwrbrdSw(id));
+				SDKBase.checkError(ApacheSDK.FileSystem.fenmefenIfsCmdUpdatePwrbrdSw(id));
 
 			}
 
@@ -937,7 +937,7 @@ namespace GALTARIA
 						if(vId[len] == 0)
 							break;
 					}
-					voltageId = new System.Text.ASCIIEncoding().GetString(vId,0,len);
+					voltageId = new global::System.Text.ASCIIEncoding().GetString(vId,0,len);
 					// Names are remembered per returned index for GetDacDescription. The table has
 					// 10 slots.
 					dacIds[dacIndex] = voltageId;
@@ -946,7 +946,7 @@ namespace GALTARIA
 				private void Write(ushort dacId){
 					byte[] vId = new byte[32];
 					GCHandle gch;
-					ASCIIEncoding e = new System.Text.ASCIIEncoding();
+					ASCIIEncoding e = new global::System.Text.ASCIIEncoding();
 
 					// A name over 32 bytes is rejected through checkError(-1) before anything is
 					// sent. A name of exactly 32 bytes fills the buffer with no terminating zero.
@@ -973,7 +973,7 @@ namespace GALTARIA
 							gainSF,offsetSF,biasOffset,numBits,powerOnSeq,
 							powerOffSeq,biasDelay,readBackSF)==258)
 						{
-							System.Threading.Thread.Sleep(100);
+							global::System.Threading.Thread.Sleep(100);
 
                             SDKBase.checkError(
 								iacfSetPWRDac(id,dacIndex,gch.AddrOfPinnedObject(),

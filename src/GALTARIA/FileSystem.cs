@@ -175,15 +175,11 @@ namespace GALTARIA
             static extern int fenmefenIfsCmdUpdatePwrbrdSw(int id);
             #endregion
 
-            int id;
             /// <summary>
             /// Setting the id also pushes it into the drive, file and directory info helpers so
             /// every native call uses the same camera.
             /// </summary>
             public int ID { set { id = value; driveInfo.id = id; fileInfo.id = id; directoryInfo.id = id; } }
-            DirectoryInfoData directoryInfo;
-            FileInfoData fileInfo;
-            DriveInfoData driveInfo;
 
             // pings the camera
             public void Ping()
