@@ -96,6 +96,14 @@ static int under(const char *p, const char *dir)
 	return !strncmp(p, dir, n) && (p[n] == 0 || p[n] == '\\');
 }
 
+/* The name of node i when it lies directly in dir, else NULL. */
+static const char *child_name(int i, const char *dir)
+{
+	size_t n = strlen(dir);
+	const char *p = nodes[i].path;
+	return nodes[i].used && under(p, dir) && p[n] && !strchr(p + n + 1, '\\') ? p + n + 1 : NULL;
+}
+
 static node_t *add(const char *p, int dir)
 {
 	int i;
@@ -285,16 +293,14 @@ EXPORT int fenmefenGetIFSDirectoryInfo(int id, unsigned *numFiles, unsigned *num
 {
 	char p[PATH_LEN];
 	node_t *d;
-	size_t n;
 	int i;
 	CAMERA(id);
 	norm(p, active_dir);
 	if (!is_dir(p))
 		return E_NOT_FOUND;
-	n = strlen(p);
 	*numFiles = *numBytes = 0;
 	for (i = 0; i < MAX_NODES; i++)
-		if (nodes[i].used && under(nodes[i].path, p) && nodes[i].path[n] && !strchr(nodes[i].path + n + 1, '\\')) {
+		if (child_name(i, p)) {
 			++*numFiles;
 			*numBytes += nodes[i].size;
 		}
@@ -436,18 +442,17 @@ static struct {
 EXPORT int fenmefenSetIFSDirListHostTransferProlog(int id, unsigned blockSize, unsigned numBlocks, const char *name)
 {
 	char p[PATH_LEN];
-	size_t n;
+	const char *child;
 	int i;
 	CAMERA(id);
 	norm(p, name);
 	if (!is_dir(p))
 		return E_NOT_FOUND;
 	memset(&dx, 0, sizeof dx);
-	n = strlen(p);
 	for (i = 0; i < MAX_NODES; i++)
-		if (nodes[i].used && under(nodes[i].path, p) && nodes[i].path[n] && !strchr(nodes[i].path + n + 1, '\\')) {
-			strcpy((char *)dx.buf + dx.len, nodes[i].path + n + 1);
-			dx.len += strlen(nodes[i].path + n + 1) + 1;
+		if ((child = child_name(i, p))) {
+			strcpy((char *)dx.buf + dx.len, child);
+			dx.len += strlen(child) + 1;
 		}
 	strncpy(dx.name, name, NAME_LEN - 1);
 	dx.bs = blockSize == 0 || blockSize > BLOCK ? BLOCK : blockSize;
