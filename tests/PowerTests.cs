@@ -86,6 +86,8 @@ namespace GALTARIA.Tests
 			Assert.Throws<ApplicationException>(() => power.DacVoltage.VoltageID = new string('v', 33));
 			Assert.Throws<ApplicationException>(() => power.DacIndex = 10);
 			Assert.Throws<ApplicationException>(() => Board(10).MaxLimit);
+			power.DacVoltage.CacheRead(1);
+			Assert.Throws<ApplicationException>(() => power.DacVoltage.CacheWrite(10));
 		}
 	}
 }

@@ -326,6 +326,7 @@ namespace GALTARIA
 				try {
                     RecvFile(cameraFile, tempFile, null, null);
 				} catch {
+					File.Delete(tempFile);
 					return null;
 				}
 				
@@ -455,17 +456,17 @@ namespace GALTARIA
 					this.ActiveFile = cameraFile;
 					fileSize = this.FileInfo.Size;
 
-					// The name length is stored in a single byte.
-					buf[0] = (byte)strConv.GetByteCount(cameraFile);
-					strConv.GetBytes(cameraFile,0,buf[0],buf,1);
-					fs.Write(buf,0,buf[0]+1);
-					fs.Write(BitConverter.GetBytes(fileSize),0,4);
-					
-					// Offset uses the pack file's position against the total camera data. The
-					// written headers push the figure slightly ahead of the data alone.
-					packProg.offset = (double)fs.Position*100/(double)totalSize;
-					packProg.weight = (double)fileSize/(double)totalSize;
 					try{
+						// The name length is stored in a single byte; a longer name throws.
+						buf[0] = checked((byte)strConv.GetByteCount(cameraFile));
+						strConv.GetBytes(cameraFile,0,buf[0],buf,1);
+						fs.Write(buf,0,buf[0]+1);
+						fs.Write(BitConverter.GetBytes(fileSize),0,4);
+					
+						// Offset uses the pack file's position against the total camera data. The
+						// written headers push the figure slightly ahead of the data alone.
+						packProg.offset = (double)fs.Position*100/(double)totalSize;
+						packProg.weight = (double)fileSize/(double)totalSize;
 						RecvFile(cameraFile, fs, new CopyProgress(packProgress), packProg);
 					} catch {
 						fs.Close();
@@ -926,12 +927,14 @@ namespace GALTARIA
 					// board returns.
 					dacIndex = dacId;
 					
-					SDKBase.checkError(iacfGetPWRDac(id,out dacIndex,gch.AddrOfPinnedObject(),
-						out maxLimit,out minLimit,out readBackVoltage,out actualVoltage,
-						out gainSF,out offsetSF,out biasOffset,out numBits,out powerOnSeq,
-						out powerOffSeq,out biasDelay,out readBackSF));
-				
-					gch.Free();
+					try {
+						SDKBase.checkError(iacfGetPWRDac(id,out dacIndex,gch.AddrOfPinnedObject(),
+							out maxLimit,out minLimit,out readBackVoltage,out actualVoltage,
+							out gainSF,out offsetSF,out biasOffset,out numBits,out powerOnSeq,
+							out powerOffSeq,out biasDelay,out readBackSF));
+					} finally {
+						gch.Free();
+					}
 					// The name is read up to its first zero byte, or all 32 bytes if none appears.
 					for(len = 0; len < 32; len++) {
 						if(vId[len] == 0)
@@ -966,12 +969,13 @@ namespace GALTARIA
 					dacIndex = dacId;
 				
 					try {
-						// A result of 258 gets one retry after 100 ms. The retry's result goes
-						// through checkError.
-						if(iacfSetPWRDac(id,dacIndex,gch.AddrOfPinnedObject(),
+						int rv;
+						// A result of 258 gets one retry after 100 ms. The retry's result, or any
+						// other first result, goes through checkError.
+						if((rv = iacfSetPWRDac(id,dacIndex,gch.AddrOfPinnedObject(),
 							maxLimit,minLimit,readBackVoltage,actualVoltage,
 							gainSF,offsetSF,biasOffset,numBits,powerOnSeq,
-							powerOffSeq,biasDelay,readBackSF)==258)
+							powerOffSeq,biasDelay,readBackSF))==258)
 						{
 							global::System.Threading.Thread.Sleep(100);
 
@@ -981,6 +985,8 @@ namespace GALTARIA
 								gainSF,offsetSF,biasOffset,numBits,powerOnSeq,
 								powerOffSeq,biasDelay,readBackSF)); 
 						}
+						else
+							SDKBase.checkError(rv);
 					} catch {
 						// The pinned name buffer is released on both the failure path and the
 						// normal path.

@@ -24,12 +24,24 @@ namespace GALTARIA
 
                 byte[] data = new byte[size];
                 GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
-                SDKBase.checkError(iacfRecvFileMem(id, cameraFile, handle.AddrOfPinnedObject(), ref size));
-                handle.Free();
+                try
+                {
+                    SDKBase.checkError(iacfRecvFileMem(id, cameraFile, handle.AddrOfPinnedObject(), ref size));
+                }
+                finally
+                {
+                    handle.Free();
+                }
 
                 FileStream fs = File.Create(localFile);
-                fs.Write(data, 0, (int)size);
-                fs.Close();
+                try
+                {
+                    fs.Write(data, 0, (int)size);
+                }
+                finally
+                {
+                    fs.Close();
+                }
             }
 
 
@@ -70,6 +82,12 @@ namespace GALTARIA
                     {
                         SDKBase.checkError(iacfGetNodeInfo(id, f, out size, out free, out driveFree, out IsDirectory));
                         SDKBase.checkError(iacfRecvFileStart(id, f));
+
+                        // Add file name to PackFile; its length is stored in a single byte
+                        data[0] = checked((byte)(new ASCIIEncoding()).GetByteCount(f));
+                        (new ASCIIEncoding()).GetBytes(f, 0, data[0], data, 1);
+                        pack.Write(data, 0, data[0] + 1);
+                        pack.Write(BitConverter.GetBytes(size), 0, 4);
                     }
                     catch
                     {
@@ -77,12 +95,6 @@ namespace GALTARIA
                         pack.Close();
                         throw;
                     }
-
-                    // Add file name to PackFile
-                    data[0] = (byte)(new ASCIIEncoding()).GetByteCount(f);
-                    (new ASCIIEncoding()).GetBytes(f, 0, data[0], data, 1);
-                    pack.Write(data, 0, data[0] + 1);
-                    pack.Write(BitConverter.GetBytes(size), 0, 4);
 
                     blockCount = 0;
                     i = 0;
@@ -207,6 +219,7 @@ namespace GALTARIA
                 pack.Read(data, 0, 4);
                 if (BitConverter.ToUInt32(data, 0) != 0x4B434150)
                 {
+                    handle.Free();
                     pack.Close();
                     throw new ApplicationException("Not a pack file.");
                 }
