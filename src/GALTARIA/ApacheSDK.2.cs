@@ -394,20 +394,20 @@ namespace GALTARIA
 				}
 
 				while(fs.Position < fs.Length) {
-					fs.Read(buf,0,1);
-					// The name is read after the length byte into the 128-byte buffer, so a name
-					// can be at most 127 bytes.
-					fs.Read(buf,1,buf[0]);
-					rcvFile = strConv.GetString(buf,1,buf[0]);
-					fs.Read(buf,0,4);
-					size = BitConverter.ToUInt32(buf,0);
-
-					// Offset and weight are measured against the pack file's length, so header
-					// bytes also count toward the total.
-					packProg.offset = (double)fs.Position * 100 / (double)fs.Length;
-					packProg.weight = (double)size / (double)fs.Length;
-
 					try{
+						fs.Read(buf,0,1);
+						// The name is read after the length byte into the 128-byte buffer, so a name
+						// can be at most 127 bytes; a longer one throws.
+						fs.Read(buf,1,buf[0]);
+						rcvFile = strConv.GetString(buf,1,buf[0]);
+						fs.Read(buf,0,4);
+						size = BitConverter.ToUInt32(buf,0);
+
+						// Offset and weight are measured against the pack file's length, so header
+						// bytes also count toward the total.
+						packProg.offset = (double)fs.Position * 100 / (double)fs.Length;
+						packProg.weight = (double)size / (double)fs.Length;
+
 						SendFile(fs, size, rcvFile, new CopyProgress(packProgress),packProg);
 					} catch {
 						fs.Close();

@@ -226,22 +226,22 @@ namespace GALTARIA
 
                 while (pack.Position < pack.Length)
                 {
-                    // Read file name
-                    pack.Read(data, 0, 1);
-                    pack.Read(data, 1, data[0]);
-                    filename = encoding.GetString(data, 1, data[0]);
-
-                    // Read file size
-                    pack.Read(data, 0, 4);
-
-                    filename = filename.Replace("/", "\\");
-                    size = BitConverter.ToUInt32(data, 0);
-                    useableBlockSize = size / this.iacfBlockSize;
-                    if ((size % this.iacfBlockSize) != 0) useableBlockSize++;
-                    
-                    // Initilize file transfer
                     try
                     {
+                        // Read file name; one longer than the buffer throws
+                        pack.Read(data, 0, 1);
+                        pack.Read(data, 1, data[0]);
+                        filename = encoding.GetString(data, 1, data[0]);
+
+                        // Read file size
+                        pack.Read(data, 0, 4);
+
+                        filename = filename.Replace("/", "\\");
+                        size = BitConverter.ToUInt32(data, 0);
+                        useableBlockSize = size / this.iacfBlockSize;
+                        if ((size % this.iacfBlockSize) != 0) useableBlockSize++;
+                    
+                        // Initilize file transfer
                         SDKBase.checkError(iacfSendFileStart(id, filename, size));
                     }
                     catch
