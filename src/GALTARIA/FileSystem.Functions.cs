@@ -87,9 +87,8 @@ namespace GALTARIA
 				SDKBase.checkError(this.GetIFSDirListHostTransferProlog(out blockSize,out blocks,out dir));
 				//Allocate buffer for each chunk
 				EntryBuffer = new byte[blocks*blockSize];
-				// Blocks are requested with size fenmefenIFSBlockSize into this 128-byte buffer, so
-				// the block size must not exceed 128.
-				transferBuf = new byte[128];
+				// Blocks are requested with size fenmefenIFSBlockSize into a buffer of that size.
+				transferBuf = new byte[fenmefenIFSBlockSize];
 				for(blocks1 = 0;blocks1 < blocks;blocks1++){
 					xferSize = fenmefenIFSBlockSize;
 					try{
@@ -146,7 +145,7 @@ namespace GALTARIA
 			{
 				uint blockTotal=0, iter=0, totalsize2, dataTotal=0, total = 0,size = 0;
 				uint Length=0,savedLength=0;
-				byte[] rBlock = new byte[128];
+				byte[] rBlock = new byte[fenmefenIFSBlockSize];
 				int rv;
 				string tempName;
 
@@ -154,7 +153,7 @@ namespace GALTARIA
 				SDKBase.checkError(this.SetIFSFileHostTransferProlog(0,
 					fenmefenIFSBlockSize,
 					0, 
-					1, 
+					RecvFromCamera, 
 					cameraFile));
 
 				SDKBase.checkError(this.GetIFSFileHostTransferProlog(out Length,
@@ -236,7 +235,7 @@ namespace GALTARIA
 				CopyProgress progress, object param ){
 				uint blocks,blocks1,totalbytes,totalblks;
 				ushort copylen;
-				byte[] sBlock = new byte[128];
+				byte[] sBlock = new byte[fenmefenIFSBlockSize];
 				int rv=0;
 
 				cameraFile = cameraFile.Replace("/","\\");
@@ -246,7 +245,7 @@ namespace GALTARIA
 					blocks++;
 
 				try {
-					SDKBase.checkError(this.SetIFSFileHostTransferProlog(size,fenmefenIFSBlockSize,blocks,0,cameraFile));
+					SDKBase.checkError(this.SetIFSFileHostTransferProlog(size,fenmefenIFSBlockSize,blocks,SendToCamera,cameraFile));
 				} catch {
 					// If the prolog fails, the caller's stream is closed here before the exception
 					// is rethrown.
