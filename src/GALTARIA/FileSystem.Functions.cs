@@ -66,7 +66,7 @@ namespace GALTARIA
 			/// "a\0bc\0" give ["a", "bc"]. Text after the last zero byte is not returned.
 			/// </summary>
 			public string[] GetDirEntries(string dir){
-				uint blockSize,blocks,bytes,totalBlocks,blocks1,xferSize,idx1,sIdx;
+				uint blockSize,blocks,bytes,totalBlocks,blockNumber,xferSize,idx,sIdx;
 				byte[] EntryBuffer,transferBuf;
 				ArrayList array = new ArrayList();
 				string[] ret;
@@ -89,18 +89,18 @@ namespace GALTARIA
 				EntryBuffer = new byte[blocks*blockSize];
 				// Blocks are requested with size fenmefenIFSBlockSize into a buffer of that size.
 				transferBuf = new byte[fenmefenIFSBlockSize];
-				for(blocks1 = 0;blocks1 < blocks;blocks1++){
+				for(blockNumber = 0;blockNumber < blocks;blockNumber++){
 					xferSize = fenmefenIFSBlockSize;
 					try{
 						// Up to three attempts. The block is read back only after the request for
 						// it has succeeded.
 						for(int x=0;x<3;x++)
 						{
-							if((rv =SetIFSDirListHostTransferDataBlock(xferSize,blocks1,transferBuf))==0)
+							if((rv =SetIFSDirListHostTransferDataBlock(xferSize,blockNumber,transferBuf))==0)
 							{
 								// The camera's reported size and block number are written into
 								// xferSize and the loop index.
-								rv = GetIFSDirListHostTransferDataBlock(out xferSize,out blocks1,transferBuf);
+								rv = GetIFSDirListHostTransferDataBlock(out xferSize,out blockNumber,transferBuf);
 							}
 							if(rv == 0)
 								break;
@@ -114,17 +114,17 @@ namespace GALTARIA
 					}
 					// Each block goes at its block number times blockSize, so the blocks end up
 					// contiguous in EntryBuffer.
-					transferBuf.CopyTo(EntryBuffer,blocks1*blockSize);
+					transferBuf.CopyTo(EntryBuffer,blockNumber*blockSize);
 				}
 				SDKBase.checkError(this.GetIFSDirListHostTransferEpilog(out bytes,out totalBlocks));
 			
 				sIdx = 0;
 				// Only the byte count reported by the epilog is parsed, not the whole allocated
 				// buffer.
-				for(idx1 = 0;idx1 < bytes;idx1++){
-					if(EntryBuffer[idx1] == 0){
-						array.Add(e.GetString(EntryBuffer,(int)sIdx,(int)(idx1-sIdx)));
-						sIdx = idx1+1;
+				for(idx = 0;idx < bytes;idx++){
+					if(EntryBuffer[idx] == 0){
+						array.Add(e.GetString(EntryBuffer,(int)sIdx,(int)(idx-sIdx)));
+						sIdx = idx+1;
 					}
 				}
 				
@@ -143,8 +143,8 @@ namespace GALTARIA
 			public void RecvFile(string cameraFile, FileStream fsDest, 
 				CopyProgress progress, object param)
 			{
-				uint blockTotal=0, iter=0, totalsize2, dataTotal=0, total = 0,size = 0;
-				uint Length=0,savedLength=0;
+				uint blockTotal=0, iter=0, totalBytes, dataTotal=0, blockSize = 0,size = 0;
+				uint Length=0,blockNumber=0;
 				byte[] rBlock = new byte[fenmefenIFSBlockSize];
 				int rv;
 				string tempName;
@@ -157,15 +157,15 @@ namespace GALTARIA
 					cameraFile));
 
 				SDKBase.checkError(this.GetIFSFileHostTransferProlog(out Length,
-					out total,
+					out blockSize,
 					out blockTotal,
 					out rv,
 					out tempName));
 
 				// The block size the camera proposes is capped at fenmefenIFSBlockSize so a block
 				// always fits rBlock.
-				if(total > fenmefenIFSBlockSize) 
-					total = fenmefenIFSBlockSize;
+				if(blockSize > fenmefenIFSBlockSize) 
+					blockSize = fenmefenIFSBlockSize;
 
 				for(iter = 0;iter < blockTotal; iter++)
 				{
@@ -176,12 +176,12 @@ namespace GALTARIA
 						for(int x = 0; x < 4; x++) {
 
 							if((rv = this.SetIFSFileHostTransferDataBlock(
-								total,
+								blockSize,
 								iter,
 								rBlock)) == 0) {
-								rv = this.GetIFSFileHostTransferDataBlock(out size,out savedLength,rBlock);
+								rv = this.GetIFSFileHostTransferDataBlock(out size,out blockNumber,rBlock);
 							}
-							if(savedLength != iter)
+							if(blockNumber != iter)
 								rv = 262;
 
 							if(rv == 0)
@@ -198,7 +198,7 @@ namespace GALTARIA
 						fsDest.Write(rBlock,0,(int)size);
 
 					}catch{
-						this.GetIFSFileHostTransferEpilog(out totalsize2,out dataTotal);
+						this.GetIFSFileHostTransferEpilog(out totalBytes,out dataTotal);
 						throw;
 					}
 
@@ -208,7 +208,7 @@ namespace GALTARIA
 
 				}
 
-				SDKBase.checkError(this.GetIFSFileHostTransferEpilog(out totalsize2,out dataTotal));
+				SDKBase.checkError(this.GetIFSFileHostTransferEpilog(out totalBytes,out dataTotal));
 
 			}
 
@@ -233,7 +233,7 @@ namespace GALTARIA
 			/// </summary>
 			public void SendFile(FileStream fsSrc, uint size, string cameraFile,
 				CopyProgress progress, object param ){
-				uint blocks,blocks1,totalbytes,totalblks;
+				uint blocks,blockNumber,totalbytes,totalblks;
 				ushort copylen;
 				byte[] sBlock = new byte[fenmefenIFSBlockSize];
 				int rv=0;
@@ -253,15 +253,15 @@ namespace GALTARIA
 					throw;
 				}
 			
-				for(blocks1 = 0;blocks1 < blocks;blocks1++)
+				for(blockNumber = 0;blockNumber < blocks;blockNumber++)
 				{
 					// The last block carries only the remainder. copylen is never more than
 					// fenmefenIFSBlockSize.
-					copylen = (ushort)Math.Min( fenmefenIFSBlockSize,size-blocks1*fenmefenIFSBlockSize);
+					copylen = (ushort)Math.Min( fenmefenIFSBlockSize,size-blockNumber*fenmefenIFSBlockSize);
 					try {
 						fsSrc.Read(sBlock,0,copylen);
 						for(int x = 0; x < 3; x++) {
-							rv = this.SetIFSFileHostTransferDataBlock(copylen,blocks1,sBlock);
+							rv = this.SetIFSFileHostTransferDataBlock(copylen,blockNumber,sBlock);
 							if(rv == 0)
 								break;
 						}
@@ -271,7 +271,7 @@ namespace GALTARIA
 						throw;
 					}
 					if(progress != null)
-						progress(param,(double)blocks1/blocks*100);
+						progress(param,(double)blockNumber/blocks*100);
 				}
 			
 				SDKBase.checkError(this.GetIFSFileHostTransferEpilog(out totalbytes,out totalblks));

@@ -206,7 +206,7 @@ namespace GALTARIA
             public void UploadPack(string packFile, ApacheSDK.CopyProgress progress, object param)
             {
                 uint blockCount, size;
-                uint useableBlockSize;
+                uint numBlocks;
                 ushort bytesToWrite;
                 FileStream pack;
                 GCHandle handle;
@@ -238,8 +238,8 @@ namespace GALTARIA
 
                         filename = filename.Replace("/", "\\");
                         size = BitConverter.ToUInt32(data, 0);
-                        useableBlockSize = size / this.iacfBlockSize;
-                        if ((size % this.iacfBlockSize) != 0) useableBlockSize++;
+                        numBlocks = size / this.iacfBlockSize;
+                        if ((size % this.iacfBlockSize) != 0) numBlocks++;
                     
                         // Initilize file transfer
                         SDKBase.checkError(iacfSendFileStart(id, filename, size));
@@ -252,7 +252,7 @@ namespace GALTARIA
                     }
 
                     // Transfer data
-                    for (blockCount = 0; blockCount < useableBlockSize; blockCount++)
+                    for (blockCount = 0; blockCount < numBlocks; blockCount++)
                     {
                         bytesToWrite = (ushort)Math.Min(this.iacfBlockSize, size - blockCount * this.iacfBlockSize);
                         try
@@ -406,12 +406,12 @@ namespace GALTARIA
             {
                 float voltage, scaleFactor;
 
-                SDKBase.checkError(iacfGetDACVoltage(id, dac, out scaleFactor, out voltage));
-                if (iacfSetDACVoltage(id, dac, (ushort)(val / voltage)) != 0)
+                SDKBase.checkError(iacfGetDACVoltage(id, dac, out voltage, out scaleFactor));
+                if (iacfSetDACVoltage(id, dac, (ushort)(val / scaleFactor)) != 0)
                 {
-                    if (iacfSetDACVoltage(id, dac, (ushort)(val / voltage)) != 0)
+                    if (iacfSetDACVoltage(id, dac, (ushort)(val / scaleFactor)) != 0)
                     {
-                        SDKBase.checkError(iacfSetDACVoltage(id, dac, (ushort)(val / voltage)));
+                        SDKBase.checkError(iacfSetDACVoltage(id, dac, (ushort)(val / scaleFactor)));
                     }
                 }
             }
