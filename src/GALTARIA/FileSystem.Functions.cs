@@ -359,7 +359,7 @@ namespace GALTARIA
 				packProgressStruct prog = (packProgressStruct)param;
 
 				if(prog.innerProgress != null)
-					prog.innerProgress( prog.param, (double)prog.offset + prog.weight*(double)progress);
+					prog.innerProgress( prog.param, prog.offset + prog.weight*progress);
 
 			}
 			

@@ -339,14 +339,12 @@ namespace GALTARIA
             }
 
             /// <summary>
-            /// Paths are expected as "drive\rest", for example "pgm\cal\table.bin" gives Program
-            /// and "cal\table.bin"; a path without a backslash makes IndexOf return -1 and
-            /// Substring throw.
+            /// Paths are expected as "drive\rest", for example "pgm\cal\table.bin" gives Program;
+            /// a path without a backslash makes IndexOf return -1 and Substring throw.
             /// </summary>
             private DriveType DriveFromPath(string path)
             {
                 string drive = path.Substring(0, path.IndexOf('\\'));
-                string file = path.Substring(path.IndexOf('\\') + 1);
 
                 switch (drive)
                 {

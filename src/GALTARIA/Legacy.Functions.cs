@@ -104,7 +104,7 @@ namespace GALTARIA
                         try
                         {
                             SDKBase.checkError(iacfRecvFileBlock(id, blockCount, handle.AddrOfPinnedObject(), ref bytesToWrite));
-                            pack.Write(data, 0, (int)bytesToWrite);
+                            pack.Write(data, 0, bytesToWrite);
                         }
                         catch
                         {
@@ -304,7 +304,7 @@ namespace GALTARIA
                     // Read file size and skip file data
                     pack.Read(data, 0, 4);
                     size = BitConverter.ToUInt32(data, 0);
-                    pack.Seek((long)size, SeekOrigin.Current);
+                    pack.Seek(size, SeekOrigin.Current);
                     list.Add(filename);
                 }
                 pack.Close();
@@ -348,7 +348,7 @@ namespace GALTARIA
                     // Read file size and skip file data
                     pack.Read(data, 0, 4);
                     size = BitConverter.ToUInt32(data, 0);
-                    pack.Seek((long)size, SeekOrigin.Current);
+                    pack.Seek(size, SeekOrigin.Current);
                     list.Add(new PackEntry(filename, size));
                 }
                 pack.Close();
@@ -420,9 +420,9 @@ namespace GALTARIA
             {
                 uint i;
                 byte[] byteData = new byte[len * sizeof(uint)];
-                len = (uint)(len * sizeof(uint));
+                len = len * sizeof(uint);
                 ReadMemory(address, ref byteData, ref len);
-                len = (uint)(len / sizeof(uint));
+                len = len / sizeof(uint);
                 for (i = 0; i < len; i++) data[i] = BitConverter.ToUInt32(byteData, (int)i * sizeof(uint));
             }
 
@@ -438,9 +438,9 @@ namespace GALTARIA
                         for (uint l = 0; l < sizeof(uint); l++) { byteData[k * sizeof(uint) + l] = temp[l]; }
                     }
                 }
-                len = (uint)(len * sizeof(uint));
+                len = len * sizeof(uint);
                 WriteMemory(address, ref byteData, ref len);
-                len = (uint)(len / sizeof(uint));
+                len = len / sizeof(uint);
             }
 
             #endregion
